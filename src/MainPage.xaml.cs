@@ -1,15 +1,11 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Documents;
-using System.Windows.Ink;
-using System.Windows.Media.Animation;
 using Microsoft.Phone.Controls;
 using System.IO.IsolatedStorage;
 using System.IO;
 using System.Collections.Generic;
 using System.Text;
-using System.Windows.Threading;
 using System.ComponentModel;
 using Microsoft.Phone.Marketplace;
 using Microsoft.Phone.Tasks;
@@ -71,8 +67,8 @@ namespace CarbCounter
             IsolatedStorageFile fileStore = IsolatedStorageFile.GetUserStoreForApplication();
             string[] filesNames = fileStore.GetFileNames();
 
-            // The total is "0" when the last file checked is not today's, and it is left blank
-            // when the store has no files. The break stops the search once today's file is read.
+            // The total is "0" when the last file checked is not today's, and it keeps the view's
+            // "0" when the store has no files. The break stops the search once today's file is read.
             foreach (string fileName in filesNames)
             {
                 if (fileName == fileNameToCheck)
