@@ -70,7 +70,7 @@ namespace System.Windows
         public static void LoadComponent(object component, Uri resourceLocator)
         {
             string path = resourceLocator.OriginalString;
-            using (var stream = component.GetType().Assembly.GetManifestResourceStream(path.Substring(path.IndexOf("component/") + 10)))
+            using (System.IO.Stream stream = component.GetType().Assembly.GetManifestResourceStream(path.Substring(path.IndexOf("component/") + 10)))
             {
                 Fill(component, XDocument.Load(stream).Root, (FrameworkElement)component, null);
             }
@@ -155,13 +155,11 @@ namespace System.Windows
 
     public enum MessageBoxButton
     {
-        OK,
         OKCancel
     }
 
     public enum MessageBoxResult
     {
-        None,
         OK,
         Cancel
     }
