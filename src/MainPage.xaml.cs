@@ -41,8 +41,7 @@ namespace CarbCounter
         {
             
             //set date
-            DateTime d = DateTime.Now;
-            dateTextBlock.Text = d.ToLongDateString();
+            dateTextBlock.Text = DateTime.Now.ToLongDateString();
 
             //bind list
             bindList();
@@ -328,8 +327,7 @@ namespace CarbCounter
 
         private void datePicker_ValueChanged(object sender, DateTimeValueChangedEventArgs e)
         {
-            DateTime? dateNullable = e.NewDateTime;
-            DateTime date = dateNullable.Value;
+            DateTime date = e.NewDateTime.Value;
             // This is the same name format as today's file, so a past day shows up in the history
             // and today's entry can be overwritten from here.
             addDateString = date.ToString("yyyy_MM_dd");
